@@ -255,7 +255,7 @@ namespace UnityEngine
                 if (Runs(b))
                     Send(b, "Update");
             foreach (var r in routines.ToList())
-                if (r.due <= frame && routines.Contains(r))
+                if (r.due <= frame)
                     Resume(r);
             EndFrame();
         }

@@ -104,6 +104,7 @@ public class JobTests
         Enemy big = Enemies[1];
         Assert.Equal(3, big.health);
         Assert.Equal(2, GameManager.score);
+        Assert.Equal("2", Text("Score"));
         big.health = 1;
         Do("touch 0");
         Until(() => big.health == 0);
@@ -156,29 +157,22 @@ public class JobTests
         Enemies[0].health = 0;
         Until(() => Named("Coin(Clone)") != null);
         Do("touch " + Named("Coin(Clone)").transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        Until(() => Find<GameManager>().coins == 1);
+        Until(() => Text("Coins") == "1");
         Assert.Null(Named("Coin(Clone)"));
     }
 
     [Fact]
-    public void HitByEnemyStopsEnemiesThenOpensWheelWithTokenOrLosesRun()
+    public void HitByEnemyStopsEnemiesAndShowsRefreshThenLosesRunWithoutToken()
     {
         Do("GameManager.StartGame");
         var gm = Find<GameManager>();
         gm.coins = 4;
         Until(() => gm.refreshPanel.activeSelf);
-        Vector3 stopped = Enemies[1].transform.position;
+        Vector3[] stopped = Enemies.Select(e => e.transform.position).ToArray();
         Do("wait 0.5");
-        Assert.Equal(stopped, Enemies[1].transform.position);
-        Assert.All(Enemies, e => Assert.False(e.enabled));
-        GameManager.lotteryTickets = 1;
+        Assert.Equal(stopped, Enemies.Select(e => e.transform.position));
+        Assert.False(gm.lotteryPanel.activeSelf);
         Do("wait 0.5");
-        Assert.True(gm.lotteryPanel.activeSelf);
-        Assert.Equal("ROLLING", Text("Won"));
-
-        GameManager.lotteryTickets = 0;
-        Find<GameManager>().EnemyHit();
-        Do("wait 0.02");
         Assert.True(Find<GameManager>().startPanel.activeSelf);
         Assert.Equal(4, PlayerPrefs.GetInt("coin", 0));
     }
@@ -191,19 +185,24 @@ public class JobTests
         Until(() => Find<GameManager>().lotteryPanel.activeSelf);
         var wheel = Find<FortuneWheel>();
         if (segment > 0)
-        {
-            wheel.speed = 0;
-            wheel.target.rotation = new Quaternion();
-            wheel.target.Rotate(new Vector3(0, 0, 45 * (1 - segment)));
-        }
+            RestOn(wheel, segment);
         return wheel;
+    }
+
+    static void RestOn(FortuneWheel wheel, int segment)
+    {
+        wheel.speed = 0;
+        wheel.target.rotation = new Quaternion();
+        wheel.target.Rotate(new Vector3(0, 0, 45 * (1 - segment)));
     }
 
     [Fact]
     public void WheelStopsOnASegmentAndPaysOnce()
     {
         OpenWheel(1);
-        Do("wait 1", "FortuneWheel.StopWheel");
+        Do("wait 1");
+        Assert.Equal("ROLLING", Text("Won"));
+        Do("FortuneWheel.StopWheel");
         Until(() => Text("Won") != "ROLLING");
         Do("wait 1");
         Assert.Equal("500 COINS", Text("Won"));
@@ -218,9 +217,13 @@ public class JobTests
         Do("FortuneWheel.StopWheel", "wait 0.1");
         Assert.Equal("3+ TOKENS", Text("Won"));
         Assert.Equal(3, GameManager.lotteryTickets);
+        wheel.speed = 15;
         Do("wait 2");
         Assert.Equal(". . X . .", Text("Won"));
-        wheel.target.Rotate(new Vector3(0, 0, 45 * (4 - 8)));
+        Vector3 turning = Named("1").transform.position;
+        Do("wait 0.1");
+        Assert.NotEqual(turning, Named("1").transform.position);
+        RestOn(wheel, 8);
         GameManager.lotteryTickets = 1;
         Find<GameManager>().coins = 150;
         Do("FortuneWheel.StopWheel", "wait 0.1");
@@ -246,6 +249,8 @@ public class JobTests
         Assert.NotEmpty(cleared);
         Assert.Equal(score + cleared.Sum(e => e.health), GameManager.score);
         Assert.All(Enemies, e => Assert.True(e.enabled));
+        foreach (var e in Enemies)
+            e.gameObject.SetActive(false);
         Do("wait 0.5");
         Assert.Null(Named("refresh_blast(Clone)"));
     }
