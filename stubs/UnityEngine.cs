@@ -72,6 +72,7 @@ namespace UnityEngine
         }
 
         public bool activeSelf { get { return active; } }
+        internal bool InPrefab { get { return prefab || transform.parent != null && transform.parent.gameObject.InPrefab; } }
         public bool activeInHierarchy
         {
             get { return active && !prefab && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -126,7 +127,7 @@ namespace UnityEngine
     public class Transform : Component
     {
         public Vector3 localPosition;
-        public float localAngle;
+        internal float localAngle;
         internal Transform parentTransform;
         internal List<Transform> children = new List<Transform>();
 
@@ -197,7 +198,7 @@ namespace UnityEngine
     // The host's side of the engine: loads the scene from a builder and runs its frames.
     public static class Engine
     {
-        public class Routine
+        internal class Routine
         {
             internal MonoBehaviour owner;
             internal IEnumerator body;
@@ -212,7 +213,7 @@ namespace UnityEngine
         static Action builder;
         internal static bool reload;
 
-        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.prefab && !o.destroyed); } }
+        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.InPrefab); } }
 
         // Prefabs are kept out of play: they never run or collide, and are found only through the fields that hold them.
         public static GameObject Prefab(GameObject g)
@@ -237,7 +238,6 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            Time.time = frame * Time.deltaTime;
             foreach (var b in Live())
             {
                 if (!b.started && Runs(b))
@@ -396,7 +396,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime = 0.02f;
-        public static float time;
     }
 
     public static class Random
@@ -504,7 +503,7 @@ namespace UnityEngine
     // Kept by key in a file, PlayerPrefs.txt in the working folder, read at first use and written by Save.
     public static class PlayerPrefs
     {
-        public static string path = "PlayerPrefs.txt";
+        const string path = "PlayerPrefs.txt";
         static Dictionary<string, object> values;
 
         static Dictionary<string, object> Values

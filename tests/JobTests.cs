@@ -60,11 +60,12 @@ public class JobTests
     public void StartGameHidesHomeFillsPoolAndSpawnsLevelEnemies()
     {
         PlayerPrefs.SetInt("level", 2);
+        PlayerPrefs.SetInt("selectedPlayer", 2);
         Do("GameManager.StartGame");
         var gm = Find<GameManager>();
         Assert.True(gm.Game);
         Assert.False(gm.startPanel.activeSelf);
-        Assert.Equal(30, Engine.Objects.Count(o => o.name == "Bullet1(Clone)" && !o.activeSelf));
+        Assert.Equal(30, Engine.Objects.Count(o => o.name == "Bullet3(Clone)" && !o.activeSelf));
         Assert.Equal(new[] { "Enemy(Clone)", "Bigenemy(Clone)", "BBigenemy(Clone)" }, Enemies.Select(e => e.gameObject.name));
         Assert.All(Enemies, e => Assert.Equal(10, e.health));
     }
