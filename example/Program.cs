@@ -92,7 +92,7 @@ public static class Program
             + ", tokens " + GameManager.lotteryTickets + ", stored coins " + PlayerPrefs.GetInt("coin", 0) + ", level " + PlayerPrefs.GetInt("level", 1));
         foreach (var enemy in Engine.Objects.Select(o => o.GetComponent<Enemy>()).Where(e => e != null))
             Console.WriteLine("  " + enemy.gameObject.name + " at " + enemy.transform.position + ", health " + enemy.healthText.text + ", " + enemy.GetComponent<SpriteRenderer>().color);
-        foreach (var anim in Engine.Objects.Select(o => o.GetComponent<Animator>()).Where(a => a != null && a.bools.Count > 0))
+        foreach (var anim in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Animator>()).Where(a => a != null && a.bools.Count > 0))
             Console.WriteLine("  " + anim.gameObject.name + " animator: " + string.Join(", ", anim.bools.Select(b => b.Key + "=" + b.Value)));
     }
 }
