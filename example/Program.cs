@@ -85,11 +85,13 @@ public static class Program
     public static void Report()
     {
         foreach (var text in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<UnityEngine.UI.Text>()).Where(t => t != null && t.text != "" && t.transform.parent?.gameObject.name != "Canvas"))
-            Console.WriteLine("  " + text.gameObject.name + ": " + text.text);
+            Console.WriteLine("  " + text.gameObject.name + ": " + text.text + (text.color.Equals(Color.white) ? "" : " (" + text.color + ")"));
+        foreach (var image in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<UnityEngine.UI.Image>()).Where(i => i != null && !i.color.Equals(Color.white)))
+            Console.WriteLine("  " + image.gameObject.name + ": " + image.color);
         Console.WriteLine("  shown: " + string.Join(", ", Scene.shown.Where(g => g.activeInHierarchy).Select(g => g.name)));
         GameObject player = GameObject.Find("Player");
         Console.WriteLine("  cannon at " + player.transform.position + ", shade " + (GameObject.Find("Shade").GetComponent<SpriteRenderer>().enabled ? "on" : "off")
-            + ", tokens " + GameManager.lotteryTickets + ", stored coins " + PlayerPrefs.GetInt("coin", 0) + ", level " + PlayerPrefs.GetInt("level", 1));
+            + ", tokens " + GameManager.lotteryTickets + ", stored coins " + PlayerPrefs.GetInt("coin", 0) + ", level " + PlayerPrefs.GetInt("level", 1) + ", volume " + AudioListener.volume);
         foreach (var enemy in Engine.Objects.Select(o => o.GetComponent<Enemy>()).Where(e => e != null))
             Console.WriteLine("  " + enemy.gameObject.name + " at " + enemy.transform.position + ", health " + enemy.healthText.text + ", " + enemy.GetComponent<SpriteRenderer>().color);
         foreach (var anim in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Animator>()).Where(a => a != null && a.bools.Count > 0))
