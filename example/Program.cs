@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -82,19 +83,24 @@ public static class Program
         method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
     }
 
+    static IEnumerable<T> Shown<T>() where T : Component
+    {
+        return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).Where(c => c != null);
+    }
+
     public static void Report()
     {
-        foreach (var text in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<UnityEngine.UI.Text>()).Where(t => t != null && t.text != "" && t.transform.parent?.gameObject.name != "Canvas"))
+        foreach (var text in Shown<UnityEngine.UI.Text>().Where(t => t.text != "" && t.transform.parent?.gameObject.name != "Canvas"))
             Console.WriteLine("  " + text.gameObject.name + ": " + text.text + (text.color.Equals(Color.white) ? "" : " (" + text.color + ")"));
-        foreach (var image in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<UnityEngine.UI.Image>()).Where(i => i != null && !i.color.Equals(Color.white)))
+        foreach (var image in Shown<UnityEngine.UI.Image>().Where(i => !i.color.Equals(Color.white)))
             Console.WriteLine("  " + image.gameObject.name + ": " + image.color);
         Console.WriteLine("  shown: " + string.Join(", ", Scene.shown.Where(g => g.activeInHierarchy).Select(g => g.name)));
         GameObject player = GameObject.Find("Player");
         Console.WriteLine("  cannon at " + player.transform.position + ", shade " + (GameObject.Find("Shade").GetComponent<SpriteRenderer>().enabled ? "on" : "off")
             + ", tokens " + GameManager.lotteryTickets + ", stored coins " + PlayerPrefs.GetInt("coin", 0) + ", level " + PlayerPrefs.GetInt("level", 1) + ", volume " + AudioListener.volume);
-        foreach (var enemy in Engine.Objects.Select(o => o.GetComponent<Enemy>()).Where(e => e != null))
+        foreach (var enemy in Shown<Enemy>())
             Console.WriteLine("  " + enemy.gameObject.name + " at " + enemy.transform.position + ", health " + enemy.healthText.text + ", " + enemy.GetComponent<SpriteRenderer>().color);
-        foreach (var anim in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Animator>()).Where(a => a != null && a.bools.Count > 0))
+        foreach (var anim in Shown<Animator>().Where(a => a.bools.Count > 0))
             Console.WriteLine("  " + anim.gameObject.name + " animator: " + string.Join(", ", anim.bools.Select(b => b.Key + "=" + b.Value)));
     }
 }

@@ -363,7 +363,9 @@ namespace UnityEngine
                 body.transform.position += (Vector3)body.velocity * Time.deltaTime;
                 // A solid body rests on the solid colliders that have no body of their own.
                 Collider2D own = body.GetComponent<Collider2D>();
-                foreach (var floor in colliders.Where(c => c.GetComponent<Rigidbody2D>() == null && !c.isTrigger && own != null && !own.isTrigger && own.Overlaps(c)))
+                if (own == null || own.isTrigger)
+                    continue;
+                foreach (var floor in colliders.Where(c => c.GetComponent<Rigidbody2D>() == null && !c.isTrigger && own.Overlaps(c)))
                 {
                     Vector3 p = body.transform.position;
                     p.y = floor.transform.position.y + (floor.size.y + own.size.y) / 2;
@@ -381,15 +383,19 @@ namespace UnityEngine
                         continue;
                     now.Add((a, b));
                     string message = touching.Contains((a, b)) ? "OnTriggerStay2D" : "OnTriggerEnter2D";
-                    foreach (var s in a.gameObject.components.OfType<MonoBehaviour>().ToList())
-                        if (Runs(s) && Runs(b))
-                            Send(s, message, b);
-                    foreach (var s in b.gameObject.components.OfType<MonoBehaviour>().ToList())
-                        if (Runs(s) && Runs(a))
-                            Send(s, message, a);
+                    Tell(a, b, message);
+                    Tell(b, a, message);
                 }
             }
             touching = now;
+        }
+
+        // Sends a trigger message to the running scripts of one collider's object while the other still runs.
+        static void Tell(Collider2D to, Collider2D other, string message)
+        {
+            foreach (var s in to.gameObject.components.OfType<MonoBehaviour>().ToList())
+                if (Runs(s) && Runs(other))
+                    Send(s, message, other);
         }
     }
 
