@@ -63,6 +63,8 @@ public class FortuneWheel : MonoBehaviour {
     }
     public void StopWheel()
     {
+        if (!rotate)
+            return;
         aud.PlayOneShot(clip[1]);
         aud.volume = 0.5f;
         one = false;

@@ -106,6 +106,7 @@ public class HomeUI : MonoBehaviour {
 				players[i].SetActive(false);
 			}
 			players[10].SetActive(true);
+			temSelectedPlayer = 10;
 		}
 		else {
 			selectTexts.text = ("Supporters Only");
@@ -125,7 +126,7 @@ public class HomeUI : MonoBehaviour {
 		if (amount <= 0)
 			amount = 1000;
 
-		if (temSelectedPlayer <= i) {
+		if (temSelectedPlayer <= i || temSelectedPlayer == 10) {
 			PlayerPrefs.SetInt("selectedPlayer", temSelectedPlayer);
 		}
 		else if (temSelectedPlayer == i + 1 && PlayerPrefs.GetInt("coin", 0) >= amount) {
@@ -224,7 +225,7 @@ public class HomeUI : MonoBehaviour {
 		Application.OpenURL("market://details?id=com.PririVan.DragonSuperBlast");
 	}
 	public void Vibration() {
-		int i = PlayerPrefs.GetInt("vib", 0);
+		int i = PlayerPrefs.GetInt("vib", 100);
 		if (i > 10) {
 			vibrationImage.color = Color.red;
 			PlayerPrefs.SetInt("vib", 0);

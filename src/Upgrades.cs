@@ -107,9 +107,9 @@ public class Upgrades : MonoBehaviour
         float bulletSpeed = PlayerPrefs.GetFloat("firespeed", 0.6f);
         upgradeNameText.text = "Fire Speed";
         int speedCoins = PlayerPrefs.GetInt("coinspeed", 1);
-        if (bulletSpeed == 100)
-            coinText.text = "Full";
         coinText.text = speedCoins.ToString();
+        if (bulletSpeed <= 0.1f)
+            coinText.text = "Full";
 
         // "fs" is only a display figure. It gains 10 per purchase and shows 100 once the delay
         // falls below 0.14.

@@ -209,6 +209,12 @@ public class JobTests
         Assert.Equal("500 COINS", Text("Won"));
         Assert.Equal(500, Find<GameManager>().coins);
         Assert.Equal(0, GameManager.lotteryTickets);
+        Until(() => Find<GameManager>().startPanel.activeSelf);
+        Find<GameManager>().lotteryPanel.SetActive(true);
+        RestOn(Find<FortuneWheel>(), 3);
+        Do("FortuneWheel.StopWheel", "wait 0.1");
+        Assert.Equal("ROLLING", Text("Won"));
+        Assert.Equal(0, GameManager.lotteryTickets);
     }
 
     [Fact]
@@ -300,8 +306,10 @@ public class JobTests
         Assert.Equal("Supporters Only", Text("Select"));
         Assert.False(Named("Character11").activeSelf);
         PlayerPrefs.SetInt("vip", 100);
-        Do("HomeUI.Player11");
+        Do("HomeUI.Player11", "HomeUI.SelectPlayer");
         Assert.True(Named("Character11").activeSelf);
+        Assert.Equal(10, PlayerPrefs.GetInt("selectedPlayer", 0));
+        Assert.Equal(1999, PlayerPrefs.GetInt("coin", 0));
     }
 
     [Fact]
@@ -317,9 +325,10 @@ public class JobTests
         Assert.Equal(0.4f, PlayerPrefs.GetFloat("vol", 1));
         Assert.Equal(0.4f, AudioListener.volume);
         Do("HomeUI.Vibration");
-        Assert.Equal(Color.green, home.vibrationImage.color);
-        Do("HomeUI.Vibration");
+        Assert.Equal(Color.red, home.vibrationImage.color);
         Assert.Equal(0, PlayerPrefs.GetInt("vib", 100));
+        Do("HomeUI.Vibration");
+        Assert.Equal(Color.green, home.vibrationImage.color);
 
         var ui = Find<UIScript>();
         Do("UIScript.SettingButton");
