@@ -6,13 +6,13 @@ using UnityEngine.UI;
 public class FortuneWheel : MonoBehaviour {
 
     public float speed = 1;
-    private float maxSpeed = 0.2f;
+    private float currentSpeed = 0.2f;
     public Transform target;
     public Button stopButton;
     public Text wonText;
     float temTime;
     bool rotate;
-    bool one = true;
+    bool paid = true;
     GameManager GM;
     AudioSource aud;
     public AudioClip[] clip;
@@ -42,8 +42,8 @@ public class FortuneWheel : MonoBehaviour {
             {
                 temTime += 0.6f * Time.deltaTime;
             }
-            maxSpeed = Mathf.Lerp(0, speed, temTime);
-            target.transform.Rotate(new Vector3(0.0f, 0.0f, maxSpeed));
+            currentSpeed = Mathf.Lerp(0, speed, temTime);
+            target.transform.Rotate(new Vector3(0.0f, 0.0f, currentSpeed));
         }
         if (!rotate)
         {
@@ -52,13 +52,13 @@ public class FortuneWheel : MonoBehaviour {
                 // Random slowdown rate makes the landing segment unpredictable.
                 temTime -= Random.Range(0.3f,0.6f) * Time.deltaTime;
             }
-            // Lerp clamps temTime, so maxSpeed reaches 0 once temTime drops to 0 or below.
-            maxSpeed = Mathf.Lerp(0, speed, temTime);
-            if (maxSpeed < 1)
+            // Lerp clamps temTime, so currentSpeed reaches 0 once temTime drops to 0 or below.
+            currentSpeed = Mathf.Lerp(0, speed, temTime);
+            if (currentSpeed < 1)
             {
                 aud.volume = 0.3f;
             }
-            target.transform.Rotate(new Vector3(0.0f, 0.0f, maxSpeed));
+            target.transform.Rotate(new Vector3(0.0f, 0.0f, currentSpeed));
         }
     }
     public void StopWheel()
@@ -67,7 +67,7 @@ public class FortuneWheel : MonoBehaviour {
             return;
         aud.PlayOneShot(clip[1]);
         aud.volume = 0.5f;
-        one = false;
+        paid = false;
         rotate = false;
         StartCoroutine("ButtonHold");
     }
@@ -76,35 +76,35 @@ public class FortuneWheel : MonoBehaviour {
         aud.volume = 1f;
         aud.loop = true;
         aud.Play();
-        one = true;
-        maxSpeed = 0.2f;
+        paid = true;
+        currentSpeed = 0.2f;
         rotate = true;
     }
 
     private void OnTriggerStay2D(Collider2D col)
     {
         // Prizes are awarded only after the wheel has fully stopped on a segment.
-        if(maxSpeed > 0)
+        if(currentSpeed > 0)
         {
             return;
         }
         aud.loop = false;
         if (col.gameObject.name == "1")
         {
-            // one stays false only between StopWheel and the first award, so each stop pays out
+            // paid stays false only between StopWheel and the first award, so each stop pays out
             // once.
-            if (!one)
+            if (!paid)
             {
                 wonText.text = "Life";
                 // A Life prize skips Common, so no token is spent and no further spin follows.
-                one = true;
+                paid = true;
                 aud.PlayOneShot(clip[3]);
                 GM.Refresh();
             }
         }
         else if (col.gameObject.name == "2")
         {
-            if (!one)
+            if (!paid)
             {
                 wonText.text = "TRY AGAIN";
                 Common();
@@ -112,7 +112,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "3")
         {
-            if (!one)
+            if (!paid)
             {
                 GM.coins += 100;
                 wonText.text = "100 COINS";
@@ -121,7 +121,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "4")
         {
-            if (!one)
+            if (!paid)
             {
                 GameManager.lotteryTickets += 3;
                 wonText.text = "3+ TOKENS";
@@ -130,7 +130,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "5")
         {
-            if (!one)
+            if (!paid)
             {
                 wonText.text = "500 COINS";
                 GM.coins += 500;
@@ -139,7 +139,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "6")
         {
-            if (!one)
+            if (!paid)
             {
                 wonText.text = "TRY AGAIN";
                 Common();
@@ -147,7 +147,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "7")
         {
-            if (!one)
+            if (!paid)
             {
                 GM.coins += 200;
                 wonText.text = "200 COINS";
@@ -156,7 +156,7 @@ public class FortuneWheel : MonoBehaviour {
         }
         else if (col.gameObject.name == "8")
         {
-            if (!one)
+            if (!paid)
             {
                 // Doubling applies to the whole current balance, so 0 coins stays 0.
                 GM.coins = GM.coins * 2;
@@ -173,7 +173,7 @@ public class FortuneWheel : MonoBehaviour {
             aud = gameObject.GetComponent<AudioSource>();
         }
         aud.PlayOneShot(clip[2]);
-        one = true;
+        paid = true;
 
     }
     IEnumerator ButtonHold()
