@@ -12,7 +12,7 @@ public class HomeUI : MonoBehaviour {
 	public Transform player;
 	public Animator startAnim;
 	int temSelectedPlayer;
-	bool temPos;
+	bool raisePlayer;
 	AudioSource aud;
 	public AudioClip clip;
 	public AudioListener audList;
@@ -23,7 +23,7 @@ public class HomeUI : MonoBehaviour {
 	void Start() {
 		int selected = PlayerPrefs.GetInt("selectedPlayer", 0);
 		temSelectedPlayer = selected;
-		ShowSlectedPlayer(selected);
+		ShowSelectedPlayer(selected);
 
 		int sceneIndex = Random.Range(0, bgs.Length);
 		bgs[sceneIndex].SetActive(true);
@@ -33,7 +33,6 @@ public class HomeUI : MonoBehaviour {
 		AudioListener.volume = vol;
 		volSlider.value = vol;
 
-		int coin = PlayerPrefs.GetInt("coin", 0);
 		int level = PlayerPrefs.GetInt("level", 1);
 		if (sceneIndex < 3 && level < 5) {
 			Upgrades();
@@ -43,7 +42,7 @@ public class HomeUI : MonoBehaviour {
 		}
 	}
 	private void FixedUpdate() {
-		if (temPos) {
+		if (raisePlayer) {
 			Vector3 pos = player.position;
 			float newY = Mathf.Lerp(pos.y, -2.3f, 0.1f);
 			pos.y = newY;
@@ -60,43 +59,43 @@ public class HomeUI : MonoBehaviour {
 	public void Player1() {
 		Common();
 		temSelectedPlayer = 0;
-		ShowSlectedPlayer(temSelectedPlayer);
+		ShowSelectedPlayer(temSelectedPlayer);
 	}
 	public void Player2() {
 		Common();
-		Meth(1);
+		PreviewPlayer(1);
 	}
 	public void Player3() {
 		Common();
-		Meth(2);
+		PreviewPlayer(2);
 	}
 	public void Player4() {
 		Common();
-		Meth(3);
+		PreviewPlayer(3);
 	}
 	public void Player5() {
 		Common();
-		Meth(4);
+		PreviewPlayer(4);
 	}
 	public void Player6() {
 		Common();
-		Meth(5);
+		PreviewPlayer(5);
 	}
 	public void Player7() {
 		Common();
-		Meth(6);
+		PreviewPlayer(6);
 	}
 	public void Player8() {
 		Common();
-		Meth(7);
+		PreviewPlayer(7);
 	}
 	public void Player9() {
 		Common();
-		Meth(8);
+		PreviewPlayer(8);
 	}
 	public void Player10() {
 		Common();
-		Meth(9);
+		PreviewPlayer(9);
 	}
 	public void Player11() {
 		Common();
@@ -112,11 +111,11 @@ public class HomeUI : MonoBehaviour {
 			selectTexts.text = ("Supporters Only");
 		}
 	}
-	void Meth(int lev) {
+	void PreviewPlayer(int index) {
 		int unlocked = PlayerPrefs.GetInt("player", 0);
-		if (unlocked + 1 >= lev) {
-			temSelectedPlayer = lev;
-			ShowSlectedPlayer(temSelectedPlayer);
+		if (unlocked + 1 >= index) {
+			temSelectedPlayer = index;
+			ShowSelectedPlayer(temSelectedPlayer);
 		}
 	}
 	public void SelectPlayer() {
@@ -140,13 +139,13 @@ public class HomeUI : MonoBehaviour {
 		}
 		TextUpdate();
 	}
-	void ShowSlectedPlayer(int temSlectedPlayer) {
+	void ShowSelectedPlayer(int index) {
 		for (int i = 0; i < players.Length; i++) {
 			players[i].SetActive(false);
 			selectBorderImage[i].enabled = false;
 		}
-		players[temSlectedPlayer].SetActive(true);
-		selectBorderImage[temSlectedPlayer].enabled = true;
+		players[index].SetActive(true);
+		selectBorderImage[index].enabled = true;
 		TextUpdate();
 	}
 	void TextUpdate() {
@@ -183,12 +182,12 @@ public class HomeUI : MonoBehaviour {
 	public void PlayerSelection() {
 		Common();
 		startAnim.SetBool("character", true);
-		temPos = true;
+		raisePlayer = true;
 	}
 	public void ClosePlayerSelection() {
 		Common();
 		startAnim.SetBool("character", false);
-		temPos = false;
+		raisePlayer = false;
 		FinalSelection();
 	}
 	public void SceneSelection() {
