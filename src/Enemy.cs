@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 public class Enemy : MonoBehaviour
 {
     float speed;
-    float tmpspeed;
+    float moveSpeed;
     public Text healthText;
     Rigidbody2D rb;
     GameManager GM;
@@ -34,7 +34,7 @@ public class Enemy : MonoBehaviour
         healthText.text = health.ToString();
         GM = GameObject.Find("GameManager").GetComponent<GameManager>();
         rb = GetComponent<Rigidbody2D>();
-        tmpspeed = Random.Range(0.7f, 0.85f);
+        moveSpeed = Random.Range(0.7f, 0.85f);
     }
 
     void Update()
@@ -56,18 +56,18 @@ public class Enemy : MonoBehaviour
         // Direction flags are set by the walls; speed flips sign and takes effect next frame.
         if (right)
         {
-            speed = tmpspeed;
+            speed = moveSpeed;
             return;
         }
-        speed = -tmpspeed;
+        speed = -moveSpeed;
     }
     void ChangeColor()
     {
         // Colour bands scale with level: each level adds 5 to the health treated as 100 percent.
-        int levelColor = PlayerPrefs.GetInt("level", 1) * 5;
+        int fullHealth = PlayerPrefs.GetInt("level", 1) * 5;
         // Integer division before the float store: health 7 at level 2 gives 7*100/10 = 70, so
         // red.
-        float percent = health * 100 / levelColor;
+        float percent = health * 100 / fullHealth;
         // Below 5 health the enemy is always green, whatever the level.
         if (health < 5)
         {
@@ -151,7 +151,7 @@ public class Enemy : MonoBehaviour
         if (collider.tag == "Player")
         {
             GM.PauseEnemies();
-            GM.waiit();
+            GM.OpenLotteryLater();
             GM.refreshPanel.SetActive(true);
         }
     }

@@ -70,7 +70,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    public void waiit()
+    public void OpenLotteryLater()
     {
         StartCoroutine("OpenLottery");
     }
