@@ -73,7 +73,7 @@ public class Player : MonoBehaviour
         }
         else
         {
-            PlayerAnimation.IdealAnim();
+            PlayerAnimation.IdleAnim();
             // The cooldown keeps running while the button is up, so tapping again cannot skip it.
             if (delay > 0)
             {

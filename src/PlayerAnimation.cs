@@ -4,7 +4,7 @@ public class PlayerAnimation : MonoBehaviour
 {
 
     /// <summary>
-    /// Static so ShootAnim and IdealAnim can be called without a reference. They need an enabled
+    /// Static so ShootAnim and IdleAnim can be called without a reference. They need an enabled
     /// instance to have set it first.
     /// </summary>
     static Animator anim;
@@ -19,7 +19,7 @@ public class PlayerAnimation : MonoBehaviour
         anim.SetBool("shoot", true);
 	}
 
-    public static void IdealAnim()
+    public static void IdleAnim()
 	{
         Shade.spriteHide = true;
         anim.SetBool("shoot", false);
