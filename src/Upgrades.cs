@@ -85,7 +85,7 @@ public class Upgrades : MonoBehaviour
 		{
             PlayerPrefs.SetInt("coin", coins - powerCoins);
             PlayerPrefs.SetFloat("firepower", bulletDamage+0.2f);
-            // Random.Range with ints excludes the upper bound. A price of 1 becomes 3 to 9, for
+            // Random.Range with ints excludes the upper bound. A price of 1 becomes 3 to 8, for
             // example 5. It then gains 30 to 49 percent: 40% of 5 is 2, giving a stored price of
             // 7.
             if (powerCoins < 20)
@@ -104,17 +104,17 @@ public class Upgrades : MonoBehaviour
         activePowerUpgrade = false;
         activeSpeedUpgrade = true;
         activeEarnUpgrade = false;
-        float bulletSpeed = PlayerPrefs.GetFloat("firespeed", 0.6f);
+        float fireDelay = PlayerPrefs.GetFloat("firespeed", 0.6f);
         upgradeNameText.text = "Fire Speed";
         int speedCoins = PlayerPrefs.GetInt("coinspeed", 1);
         coinText.text = speedCoins.ToString();
-        if (bulletSpeed <= 0.1f)
+        if (fireDelay <= 0.1f)
             coinText.text = "Full";
 
         // "fs" is only a display figure. It gains 10 per purchase and shows 100 once the delay
         // falls below 0.14.
         float fs = PlayerPrefs.GetInt("fs", 1);
-        if (bulletSpeed < 0.14f)
+        if (fireDelay < 0.14f)
             fs = 100;
         if (speedCoins > PlayerPrefs.GetInt("coin", 0))
             coinText.color = Color.red;
@@ -125,16 +125,16 @@ public class Upgrades : MonoBehaviour
 	}
     void UpgradeFireSpeed()
 	{
-        float bulletSpeed = PlayerPrefs.GetFloat("firespeed", 0.6f);
+        float fireDelay = PlayerPrefs.GetFloat("firespeed", 0.6f);
         int speedCoins = PlayerPrefs.GetInt("coinspeed", 1);
         int coins = PlayerPrefs.GetInt("coin", 0);
 
         // The delay starts at 0.6 and drops 0.05 per purchase. Buying stops once it is 0.1 or
         // less.
-        if (coins >= speedCoins && bulletSpeed > 0.1f)
+        if (coins >= speedCoins && fireDelay > 0.1f)
         {
             PlayerPrefs.SetInt("coin", coins - speedCoins);
-            PlayerPrefs.SetFloat("firespeed", bulletSpeed - 0.05f);
+            PlayerPrefs.SetFloat("firespeed", fireDelay - 0.05f);
             if (speedCoins < 20)
                 speedCoins += Random.Range(5, 20);
 
